@@ -1,0 +1,7 @@
+namespace Foundry
+{
+	public interface ITest
+	{
+		bool test();
+	}
+}
