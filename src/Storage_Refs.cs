@@ -23,8 +23,8 @@ namespace strRef
 			if( !Directory.Exists(maniPath) )
 				printErr("Path doesn't exist " + maniPath);
 			else
-			if( !File.Exists(maniPath + "\\" + manifestName) )
-				printErr("Manifest doesn't exist " + maniPath + "\\" + manifestName);
+			if( !File.Exists(Path.Combine(maniPath, manifestName)) )
+				printErr("Manifest doesn't exist " + Path.Combine(maniPath, manifestName));
 			else
 			{
 				p_manifestName = manifestName;
@@ -288,7 +288,7 @@ namespace strRef
 			{
 				try
 				{
-					dName = Directory.GetCurrentDirectory() + "\\" + _dN;
+					dName = Path.Combine(Directory.GetCurrentDirectory(), _dN);
 					Directory.Delete( dName, true );
 					printMsg("Delete " + dName + " successfully!");
 				}

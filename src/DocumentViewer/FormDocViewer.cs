@@ -118,7 +118,7 @@ namespace DocumentViewer
 				saveDir = System.IO.Directory.GetCurrentDirectory ().ToString();
 			}
 			if(saveDir.Length != 0 && saveDir[saveDir.Length - 1] != '/' && saveDir[saveDir.Length - 1] != '\\')
-				saveDir += '\\';
+				saveDir += System.IO.Path.DirectorySeparatorChar;
 
 
 			sr = new strRef.storRef(manifestName, saveDir, false);
