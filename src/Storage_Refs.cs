@@ -73,7 +73,7 @@ namespace strRef
 			//let's load the manifest into the XML document
 			try
 			{
-				main.Load(manifestName);
+				main.LoadXml(File.ReadAllText(manifestName));
 			}
 			catch (Exception e)
 			{
