@@ -33,7 +33,7 @@ namespace DocumentViewer
 		private strRef.storRef sr;							// Storage and Reference manager
 
 		private string urlname			= "";				// current url
-		private string urlname2			= "";				// previous url for Back/Forward nav
+		private string lastUrlDoc		= "";				// previous url for Back/Forward nav
 		private string manifestName		= "";				// current manifest name
 		private string saveDir			= "";				// storage directory name
 
@@ -64,7 +64,7 @@ namespace DocumentViewer
 		protected void navigate(string url)
 		{
 			// just send in empty value
-			string empty			= "";
+			string docDir			= "";
 			object emptyNavFlags	= 0;
 			object emptyString		= 0;
 			object emptyTargetFrame = 0;
@@ -76,15 +76,15 @@ namespace DocumentViewer
 				if(url.EndsWith(MODULE_MNF_ID)
 					|| url.EndsWith(SYSTEM_MNF_ID)
 					|| url.EndsWith(PROGRAM_MNF_ID) )
-					empty						= "";
+					docDir						= "";
 			
 				else {
 					int index				= manifestName.LastIndexOf('.');
-					empty					= manifestName.Substring(0, index);
-					empty					+= '/';
+					docDir					= manifestName.Substring(0, index);
+					docDir					+= '/';
 				}
 
-				axWebBrowser1.Navigate(saveDir + empty + url, 
+				axWebBrowser1.Navigate(saveDir + docDir + url, 
 										ref emptyNavFlags,
 										ref emptyString, 
 										ref emptyTargetFrame,
@@ -114,8 +114,8 @@ namespace DocumentViewer
 			this.manifestName = manifestName;
 			saveDir = _saveDir;
 
-			if(saveDir.Length == 0 ||  saveDir.Equals("")) {
-				saveDir = System.IO.Directory.GetCurrentDirectory ().ToString();
+			if(saveDir.Length == 0) {
+				saveDir = System.IO.Directory.GetCurrentDirectory ();
 			}
 			if(saveDir.Length != 0 && saveDir[saveDir.Length - 1] != '/' && saveDir[saveDir.Length - 1] != '\\')
 				saveDir += System.IO.Path.DirectorySeparatorChar;
@@ -415,12 +415,12 @@ namespace DocumentViewer
 		/// </summary>
 		private void buttonBack_Click(object sender, System.EventArgs e)
 		{
-			string urlname	= urlname2;		// for Back/Forward
+			string currentDoc	= lastUrlDoc;		// for Back/Forward
 
-			urlname2			= stackBack.Pop().ToString();
-			stackForward.Push(urlname);
+			lastUrlDoc			= stackBack.Pop().ToString();
+			stackForward.Push(currentDoc);
 			this.buttonForward.Enabled	= true;
-			navigate(urlname2);
+			navigate(lastUrlDoc);
 
 			if(stackBack.Count == 0)
 				this.buttonBack.Enabled = false;
@@ -430,12 +430,12 @@ namespace DocumentViewer
 		/// </summary>
 		private void buttonForward_Click(object sender, System.EventArgs e)
 		{
-			string urlname	= urlname2;		// for Back/Forward
+			string currentDoc	= lastUrlDoc;		// for Back/Forward
 
-			urlname2			= stackForward.Pop().ToString();
-			stackBack.Push(urlname);
+			lastUrlDoc			= stackForward.Pop().ToString();
+			stackBack.Push(currentDoc);
 			this.buttonBack.Enabled	= true;
-			navigate(urlname2);
+			navigate(lastUrlDoc);
 
 			if(stackForward.Count == 0)
 				this.buttonForward.Enabled = false;
@@ -447,11 +447,11 @@ namespace DocumentViewer
 		/// </summary>
 		private void axWebBrowser1_CommandStateChange(object sender, AxSHDocVw.DWebBrowserEvents2_CommandStateChangeEvent e)
 		{
-			if( urlname.Equals(this.axWebBrowser1.LocationURL.ToString( )  ) )
+			if( urlname.Equals(this.axWebBrowser1.LocationURL) )
 				return;
 
-			urlname			= this.axWebBrowser1.LocationURL.ToString();
-			string urlDoc	= this.axWebBrowser1.LocationURL.ToString();
+			urlname			= this.axWebBrowser1.LocationURL;
+			string urlDoc	= this.axWebBrowser1.LocationURL;
 
 			// cutting off the text in the textBox
 			int index		= urlDoc.LastIndexOf('/');		// cut down to actual url file name
@@ -460,7 +460,7 @@ namespace DocumentViewer
 			this.textBoxSelDocName.Text = urlDoc;
 			
 
-			urlname2		= urlname2.ToLower(); 
+			lastUrlDoc		= lastUrlDoc.ToLower(); 
 			urlDoc			= urlDoc.ToLower();
 
 			// check for the ending
@@ -481,17 +481,17 @@ namespace DocumentViewer
 			}
 			else									// URL is updated
 			{
-				if(	urlDoc != ""  &&  urlname2 != ""  &&  !urlDoc.Equals(urlname2)) {
+				if(	urlDoc != ""  &&  lastUrlDoc != ""  &&  !urlDoc.Equals(lastUrlDoc)) {
 					//  a new url other than blank is entered, that's a significant, by making later
 					// urls in the list irrevant
-					this.stackBack.Push(urlname2);			// for Back/Forward
+					this.stackBack.Push(lastUrlDoc);			// for Back/Forward
 					this.buttonBack.Enabled			= true;
 					this.stackForward.Clear();				// for Back/Forward
 					this.buttonForward.Enabled		= false;
-					urlname2 = urlDoc;
+					lastUrlDoc = urlDoc;
 				}
 				if(urlDoc != "")
-					urlname2 = urlDoc;
+					lastUrlDoc = urlDoc;
 			}
 		}
 		
@@ -502,10 +502,10 @@ namespace DocumentViewer
 		{
 			this.stackForward.Clear();				// for Back/Forward
 			this.buttonForward.Enabled	= false;
-			string urlname = (string)listBoxBehDoc.SelectedItem;
-			if(urlname == null)
+			string selectedDoc = (string)listBoxBehDoc.SelectedItem;
+			if(selectedDoc == null)
 				return;
-			navigate(urlname);
+			navigate(selectedDoc);
 		}
 		/// <summary>
 		/// User selected a document to view.
@@ -514,10 +514,10 @@ namespace DocumentViewer
 		{
 			this.stackForward.Clear();				// for Back/Forward
 			this.buttonForward.Enabled	= false;
-			string urlname = (string)listBoxDesDoc.SelectedItem;
-			if(urlname == null)
+			string selectedDoc = (string)listBoxDesDoc.SelectedItem;
+			if(selectedDoc == null)
 				return;
-			navigate(urlname);
+			navigate(selectedDoc);
 		}
 
 		private void listBoxBehDoc_Leave(object sender, System.EventArgs e)
@@ -572,7 +572,7 @@ namespace DocumentViewer
 			stackForward.Clear();				// for Back/Forward
 			this.buttonBack.Enabled			= false;
 			this.buttonForward.Enabled		= false;
-			urlname2 = "";
+			lastUrlDoc = "";
 			populateLists();
 
 			// navigate to the first item
