@@ -136,14 +136,14 @@ namespace strRef
 
 			//first we parse the refereneces in the module/sources and module/resource
 			//this is a temporary array
-			string[] _linkN = 
+			string[] _prependedLinks = 
 				     { 
 						 "module/source",
 						 "module/resource"
 					 };
-			foreach( string _lN in _linkN )
+			foreach( string _link in _prependedLinks )
 			{
-				nodeList = xmd.SelectNodes( _lN );
+				nodeList = xmd.SelectNodes( _link );
 				foreach( XmlNode _n in nodeList )
 				{
 					try
@@ -164,13 +164,11 @@ namespace strRef
 						}
 						if( prepend )
 						{
-							fileName = _n.Attributes["ref"].InnerText;
 							File.Copy( shortManName + "__" + fileName, shortManName + '/' + fileName, true ); // overwrite default is true
 							printMsg(" " + shortManName + "__" + fileName + "\t=>" + fileName + "\t in " + shortManName);
 						}
 						else
 						{
-							fileName = _n.Attributes["ref"].InnerText;
 							File.Copy( fileName, shortManName + '/' + fileName, true );
 							printMsg(" " + fileName + "\t=>" + fileName + "\t in " + shortManName);
 						}
@@ -185,17 +183,17 @@ namespace strRef
 			}
 
 			//here we parse the normal references that we have in the module[RS/TD/MH/DD/BE/OT/BU]
-			string[] _Nlinks = { "module/maintHist",
+			string[] _normalLinks = { "module/maintHist",
 								 "module/testDriver",
 								 "module/behavior",
 								 "module/build",
 								 "module/design"
 							   };
-			foreach( string _nR in _Nlinks )
+			foreach( string _link in _normalLinks )
 			{
 				try
 				{
-					nodeList = xmd.SelectNodes( _nR );
+					nodeList = xmd.SelectNodes( _link );
 					foreach( XmlNode _n in nodeList )
 					{
 						fileName = _n.Attributes["ref"].InnerText;
@@ -218,8 +216,7 @@ namespace strRef
 			}
 
 			//here comes the recursive call
-			string _mnf = "module/manifest";
-			nodeList = xmd.SelectNodes( _mnf );
+			nodeList = xmd.SelectNodes( "module/manifest" );
 			foreach( XmlNode _n in nodeList )
 			{
 				string _mRef = _n.Attributes["ref"].InnerText;
@@ -281,7 +278,6 @@ namespace strRef
 		//the delete actual - remove all the directories that are there
 		private string deleteAct()
 		{
-			string currentDir = Directory.GetCurrentDirectory();
 			string dName      = null;
 
 			foreach(string _dN in dirList)
