@@ -10,7 +10,7 @@ namespace DocumentViewer
 	public class ManifestParser : ITest
 	{
 		private const string DEFAULT_MNF_NAME	= "DocumentViewer.1.mod.xml";
-		private const string MESSAGE_SPEC		= "Error Document Viewer";
+		private const string MESSAGE_CAPTION	= "Error Document Viewer";
 
 		//Data members
 		public XmlDocument Doc			{ get { return doc; } }
@@ -33,7 +33,7 @@ namespace DocumentViewer
 
 			if(filename == null || filename.Length == 0) {
 				DefaultFlag = true;
-				this.filename = filename = DEFAULT_MNF_NAME;
+				filename = DEFAULT_MNF_NAME;
 			}
 
 			this.filename = filename;
@@ -47,14 +47,14 @@ namespace DocumentViewer
 					System.Windows.Forms.MessageBox.Show("The file name provided in the command line: \""
 						+ filename + "\"" 
 						+ "\nis not found." 
-						+ "\n\nThe system error message was:\n" + e.Message, MESSAGE_SPEC);
+						+ "\n\nThe system error message was:\n" + e.Message, MESSAGE_CAPTION);
 					System.Console.WriteLine("The file name: " + filename + " is not found.\n\n");
 					good = false;
 				}
 				else {
 					System.Windows.Forms.MessageBox.Show("The default database file: \"FormDocViewer.1.mod.xml\""
 						+ "\nis corrupted or not found." 
-						+ "\n\nThe system error message was:\n" + e.Message, MESSAGE_SPEC);
+						+ "\n\nThe system error message was:\n" + e.Message, MESSAGE_CAPTION);
 					System.Console.WriteLine("The default database file: \"DocumentViewer.mod.1.xml\""
 						+ "is corrupted or not found.\n\n");
 					good = false;
